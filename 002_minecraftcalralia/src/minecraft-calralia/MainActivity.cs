@@ -6,10 +6,8 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Util;
-using Android.Runtime;
 
 using Com.QuaviTia;
-using Com.QuaviTia.Infobox;
 
 using CommonPCL;
 

@@ -11,7 +11,6 @@ using Android.Webkit;
 using Android.Widget;
 using CommonPCL;
 using CommonPCL.Models;
-using Java.Interop;
 using Android.Gms.Ads;
 using Android.Gms.Ads.DoubleClick;
 using ActionMode = Android.Support.V7.View.ActionMode;

@@ -14,7 +14,7 @@ using CommonPCL;
 using Android.Widget;
 using Android.Content;
 using Android.Support.V4.View;
-using Library;
+using static Com.QuaviTia.Library;
 using ActionMode = Android.Support.V7.View.ActionMode;
 
 namespace Com.QuaviTia

@@ -76,6 +76,7 @@ namespace Com.QuaviTia
 			_tableWebView.Settings.DisplayZoomControls = false;
 			_tableWebView.Settings.LoadWithOverviewMode = true;
 			_tableWebView.Settings.UseWideViewPort = true;
+			LoadPage();
 
 			return view;
 		}

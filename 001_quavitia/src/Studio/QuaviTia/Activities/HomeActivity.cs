@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Support.Design.Widget;
 using Android.Widget;
-using Com.QuaviTia.Util;
 using Square.Picasso;
 using Android.Views;
 using Android.Content;
@@ -82,7 +81,7 @@ namespace Com.QuaviTia
 
             var headerImage = FindViewById<ImageView>(Resource.Id.headerImage);
             bool landImageMode = (Resources.Configuration.Orientation == Orientation.Landscape);
-            string imageUrl = landImageMode ? NavigationActivity.HomePageResponse.ImageLandURL : NavigationActivity.HomePageResponse.ImageURL;
+            string imageUrl = landImageMode ? NavigationActivity.HomePageResponse?.ImageLandURL : NavigationActivity.HomePageResponse?.ImageURL;
             if (AndroidUtils.IsNetworkAvailable(this))
             {
                 Picasso.With(this)

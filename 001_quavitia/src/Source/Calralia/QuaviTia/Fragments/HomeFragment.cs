@@ -9,8 +9,6 @@ using Android.Widget;
 using CommonPCL.Models;
 using Android.Content;
 using Network = Android.Net;
-using QuaviTia;
-using Android.Support.V7.Widget.Helper;
 using Newtonsoft.Json;
 using Android.Content.Res;
 

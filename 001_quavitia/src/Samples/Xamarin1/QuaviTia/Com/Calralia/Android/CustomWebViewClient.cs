@@ -1,7 +1,6 @@
 using Android.Webkit;
 using Android.Content;
 using Network = Android.Net;
-using QuaviTia;
 
 
 namespace Com.QuaviTia
