@@ -19,16 +19,18 @@ namespace Tests
         static readonly Dictionary<string, int> Servers = new Dictionary<string, int>();
         readonly Func<string, string> _run;
 
-        public Phone(string dataDir = null, string serverData = null)
+        public Phone(string dataDir = null, string serverData = null, bool online = true)
         {
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server(serverData ?? Path.Combine(Bin, "data")));
             DataDir = dataDir ?? Directory.CreateTempSubdirectory().FullName;
+            Console.SetError(TextWriter.Synchronized(Log));
             var runner = new Process().LoadFromAssemblyName(new AssemblyName("Device")).GetType("StandIn.Runner");
-            _run = (Func<string, string>)runner.GetMethod("Start").Invoke(null, new object[] { Path.Combine(Bin, "MinecraftWiki.dll"), DataDir });
+            _run = (Func<string, string>)runner.GetMethod("Start").Invoke(null, new object[] { Path.Combine(Bin, "MinecraftWiki.dll"), DataDir, online });
             Do("screen");
         }
 
         public string DataDir { get; }
+        public StringWriter Log { get; } = new StringWriter();
         public string Screen { get; private set; }
 
         public string Do(string command)

@@ -24,15 +24,17 @@ namespace StandIn
     {
         public static void Main(string[] args)
         {
-            var run = Start(args[0], args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "minecraft-wiki-device"));
+            var run = Start(args[0], args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "minecraft-wiki-device"),
+                args.Length < 3 || args[2] != "offline");
             Console.Write(run("screen"));
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
                 Console.Write(run(line));
         }
 
-        public static Func<string, string> Start(string appPath, string dataDir)
+        public static Func<string, string> Start(string appPath, string dataDir, bool online)
         {
+            Device.SetNetwork(online);
             appPath = Path.GetFullPath(appPath);
             var context = AssemblyLoadContext.GetLoadContext(typeof(Runner).Assembly);
             context.Resolving += (c, name) =>
