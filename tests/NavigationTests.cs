@@ -91,11 +91,10 @@ namespace Tests
             Assert.DoesNotContain("topAdView", phone.Screen);
 
             File.Delete(Path.Combine(phone.DataDir, "debug.css"));
-            phone.Do("script scroll:100");
+            Assert.Contains("webView: at file://%23Uses\n", phone.Do("link //%23Uses"));
             phone.Do("menu actionRefresh");
             Assert.True(File.Exists(Path.Combine(phone.DataDir, "debug.css")));
-            Assert.Contains("toolbar: Diamond\n", phone.Screen);
-            Assert.DoesNotContain("script:", phone.Screen);
+            Assert.Contains("  head: debug.css,", phone.Screen);
         }
 
         [Fact]

@@ -13,7 +13,6 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public bool MainLauncher { get; set; }
-        public string Label { get; set; }
         public LaunchMode LaunchMode { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
     }
@@ -38,7 +37,6 @@ namespace Android.App
         internal View ContentView => _content;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
-        protected virtual void OnStart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnDestroy() { }
@@ -64,10 +62,9 @@ namespace Android.App
 
         public void Recreate() { Device.Recreate(this); }
 
-        internal virtual void PerformCreate()
+        internal void PerformCreate()
         {
             OnCreate(null);
-            OnStart();
         }
 
         internal virtual void PerformResume()
@@ -157,7 +154,6 @@ namespace Android.Content
         public const string ConnectivityService = "connectivity";
 
         public Android.Content.Res.Resources Resources { get; } = Android.Content.Res.Resources.System;
-        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
         public string GetString(int resId) { return Device.Value("String", resId); }
         public virtual void StartActivity(Intent intent) { Device.StartActivity(intent); }
@@ -222,23 +218,22 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutInt(string key, int value);
         bool Commit();
-        void Apply();
     }
 }
 
 namespace Android.Content.PM
 {
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+    public enum LaunchMode { SingleTask = 2 }
 
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4 }
+    public enum ScreenOrientation { Portrait = 1, Sensor = 4 }
 }
 
 namespace Android.Content.Res
 {
-    public enum Orientation { Undefined, Portrait, Landscape }
+    public enum Orientation { Portrait = 1, Landscape = 2 }
 
     public class Configuration
     {
@@ -253,7 +248,6 @@ namespace Android.Content.Res
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
         public int GetInteger(int id) { return int.Parse(Device.Value("Integer", id)); }
-        public string GetString(int id) { return Device.Value("String", id); }
 
         public Android.Graphics.Color GetColor(int id)
         {

@@ -6,7 +6,7 @@ using Android.Widget;
 
 namespace Square.Picasso
 {
-    public enum NetworkPolicy { NoCache, NoStore, Offline }
+    public enum NetworkPolicy { NoCache = 1 }
 
     public class Picasso
     {

@@ -105,7 +105,6 @@ namespace Android.Preferences
             public ISharedPreferencesEditor Edit() { return this; }
             public ISharedPreferencesEditor PutInt(string key, int value) { Device.Prefs[key] = value; return this; }
             public bool Commit() { return true; }
-            public void Apply() { }
         }
     }
 }

@@ -211,7 +211,6 @@ namespace Android.Support.V4.Widget
     public static class GravityCompat
     {
         public const int Start = 8388611;
-        public const int End = 8388613;
     }
 
     public class DrawerLayout : ViewGroup

@@ -7,9 +7,9 @@ using Android.Graphics;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
 
-    public enum ScrollbarStyles { InsideOverlay = 0, OutsideOverlay = 0x2000000 }
+    public enum ScrollbarStyles { OutsideOverlay = 0x2000000 }
 
     public class View
     {
