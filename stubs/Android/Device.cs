@@ -19,6 +19,7 @@ namespace Android
         internal static readonly List<Activity> Stack = new List<Activity>();
         internal static readonly List<string> Outside = new List<string>();
         internal static readonly Dictionary<string, int> Prefs = new Dictionary<string, int>();
+        internal static string PrefsFile;
         internal static string Toast;
         internal static object Interstitial;
         internal static bool Network = true;
@@ -68,18 +69,19 @@ namespace Android
             }
         }
 
-        static int BusyWorkers()
+        internal static int BusyWorkers()
         {
             ThreadPool.GetMaxThreads(out int max, out _);
             ThreadPool.GetAvailableThreads(out int available, out _);
             return max - available;
         }
 
-        // Runs the UI thread until it and the background work have been quiet for a while.
-        internal static void Settle()
+        // Runs the UI thread until it and the background work have been quiet for a while. The baseline is the count of
+        // busy workers taken before the command, so that work the command started counts however soon it is picked up.
+        internal static void Settle(int baseline)
         {
             UiThread = Thread.CurrentThread.ManagedThreadId;
-            int baseline = BusyWorkers(), quiet = 0;
+            int quiet = 0;
             var deadline = DateTime.Now.AddSeconds(30);
             while (quiet < 10 && DateTime.Now < deadline)
             {

@@ -2,6 +2,8 @@
 // Android.Preferences, Android.Resource and Java.Lang, as the stand-in device keeps them.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Android.Content;
 
 namespace Android
@@ -94,7 +96,7 @@ namespace Android.Util
 
 namespace Android.Preferences
 {
-    // Shared preferences kept for the device's run.
+    // Shared preferences, kept in the device's data folder so that they last across restarts.
     public static class PreferenceManager
     {
         public static ISharedPreferences GetDefaultSharedPreferences(Context context) { return new Preferences(); }
@@ -104,7 +106,11 @@ namespace Android.Preferences
             public int GetInt(string key, int defValue) { return Device.Prefs.TryGetValue(key, out var value) ? value : defValue; }
             public ISharedPreferencesEditor Edit() { return this; }
             public ISharedPreferencesEditor PutInt(string key, int value) { Device.Prefs[key] = value; return this; }
-            public bool Commit() { return true; }
+            public bool Commit()
+            {
+                File.WriteAllLines(Device.PrefsFile, Device.Prefs.Select(p => p.Key + "=" + p.Value));
+                return true;
+            }
         }
     }
 }

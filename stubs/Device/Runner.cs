@@ -45,6 +45,9 @@ namespace StandIn
             var app = context.LoadFromAssemblyPath(appPath);
             Directory.CreateDirectory(dataDir);
             PCLStorage.FileSystem.Current.LocalStorage.Path = dataDir;
+            Device.PrefsFile = Path.Combine(dataDir, "shared_prefs.txt");
+            foreach (var line in File.Exists(Device.PrefsFile) ? File.ReadAllLines(Device.PrefsFile) : new string[0])
+                Device.Prefs[line.Split('=')[0]] = int.Parse(line.Split('=')[1]);
             foreach (var name in app.GetReferencedAssemblies().Prepend(app.GetName()))
             {
                 var type = context.LoadFromAssemblyName(name).GetTypes()
@@ -61,9 +64,14 @@ namespace StandIn
             {
                 try
                 {
-                    Device.Settle();
+                    int baseline = Device.BusyWorkers();
+                    Device.Settle(baseline);
                     Do(command.Trim().Split(' ', 3));
-                    Device.Settle();
+                    Device.Settle(baseline);
+                }
+                catch (ArgumentException e) when (e.TargetSite.DeclaringType == typeof(Runner))
+                {
+                    return e.Message + "\n";
                 }
                 catch (Exception e)
                 {
@@ -90,7 +98,8 @@ namespace StandIn
                     top.OnOptionsItemSelected(new MenuItem { ItemId = Android.Resource.Id.Home });
                     break;
                 case "menu":
-                    top.OnOptionsItemSelected(top.BuildMenu().FindItem(Device.ResourceId("Id", words[1])));
+                    top.OnOptionsItemSelected(top.BuildMenu().FindItem(Device.ResourceId("Id", words[1]))
+                        ?? throw new ArgumentException("no such menu item on the screen: " + words[1]));
                     break;
                 case "type":
                     ((EditText)Find(words[1])).Text = words.Length > 2 ? words[2] : "";
