@@ -81,12 +81,24 @@ namespace Tests
         }
 
         [Fact]
+        public void APageFromSearchOpensBeforeTheHomeResponseHasCome()
+        {
+            var phone = new Phone(online: false);
+            phone.Do("network on");
+            phone.Do("menu actionSearch");
+            phone.Do("type searchBox diamond");
+            Assert.Contains("toolbar: Diamond\n", phone.Do("tap recyclerView 1"));
+        }
+
+        [Fact]
         public void PageNotSavedWaitsForTheNetworkAndAMissingPageCloses()
         {
             var phone = new Phone();
             phone.Do("network off");
             phone.Do("tap recyclerView 2");
             Assert.Contains("disconnectedTitle: Unable to load this page because of internet related complications", phone.Screen);
+            Assert.Contains("chooser \"Share page to...\": android.intent.action.SEND text/plain "
+                + "[android.intent.extra.TEXT=http://minecraft.calralia.com/Diamond_Ore]", phone.Do("menu actionShare"));
 
             phone.Do("network on");
             phone.Do("tap disconnectedRetry");

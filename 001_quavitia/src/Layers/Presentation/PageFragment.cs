@@ -150,11 +150,8 @@ namespace Com.QuaviTia
             {
                 _webView.RestoreState(savedInstanceState);
             }
-            else
-            {
-                _webView.SetWebChromeClient(client);
-                _webView.Settings.JavaScriptEnabled = true;
-            }
+            _webView.SetWebChromeClient(client);
+            _webView.Settings.JavaScriptEnabled = true;
 
             // TOC
             PageActivity.TableOfContentsRecycler.HasFixedSize = true;
@@ -289,11 +286,11 @@ namespace Com.QuaviTia
                 intent.SetType("text/plain");
                 intent.PutExtra(Intent.ExtraText, _pageUrl);
                 intent.PutExtra(Intent.ExtraSubject, AndroidUtils.ToTitleCase(Library.Configuration.GetGame())
-                    + " " + _page.title);
+                    + " " + _page?.title);
                 StartActivity(Intent.CreateChooser(intent, "Share page to..."));
 
                 // Analytics
-                AnalyticsHelper.TrackEvent("Click", "Share", _page.title);
+                AnalyticsHelper.TrackEvent("Click", "Share", _page?.title);
                 return true;
             }
             else if (item.ItemId == Resource.Id.actionToggleFavorite)

@@ -143,24 +143,24 @@ namespace Com.QuaviTia
             return base.OnOptionsItemSelected(item);
         }
 
-        private void InitializePageCache()
+        private void InitializePageCache(List<NavigationItem> items)
         {
             PageCache.Initialize(Library.Configuration);
             List<Page> pages = PageCache.GetSavedPages();
-            pages.Reverse();
+            pages?.Reverse();
             if (pages == null || pages.Count == 0)
             {
                 return;
             }
             
-            _navigationItems.Add(new NavigationFavoriteTitleItem() { Title = "Recent Favorites" });
+            items.Add(new NavigationFavoriteTitleItem() { Title = "Recent Favorites" });
             for (int i = 0; i < pages.Count; i++)
             {
                 Page page = pages[i];
 
                 string url = APIHelper.GetPageUrl(Library.Configuration.GetGame(), page.title);
                 var pageItem = new NavigationFavoritePageItem() { Title = page.title, PageUrl = url };
-                _navigationItems.Add(pageItem);
+                items.Add(pageItem);
                 if (i == 2)
                 {
                     break;
@@ -169,7 +169,7 @@ namespace Com.QuaviTia
             
             {
                 var pageItem = new NavigationViewAllFavoritesItem() { Title = "View all favorites..." };
-                _navigationItems.Add(pageItem);
+                items.Add(pageItem);
             }
         }
         
@@ -198,16 +198,16 @@ namespace Com.QuaviTia
             });
         }
 
-        private void InitializeWithResponse()
+        private void InitializeWithResponse(List<NavigationItem> items)
         {
             if (HomePageResponse != null)
             {
                 if (HomePageResponse.SideBar != null)
                 {
-                    _navigationItems.Add(new NavigationTitleItem() { Title = HomePageResponse.SideBar.SidebarTitle });
+                    items.Add(new NavigationTitleItem() { Title = HomePageResponse.SideBar.SidebarTitle });
                     foreach (var item in HomePageResponse.SideBar.SidebarLinks)
                     {
-                        _navigationItems.Add(new NavigationPageLinkItem()
+                        items.Add(new NavigationPageLinkItem()
                         {
                             Title = item.Title,
                             ImageUrl = item.ImageURL,
@@ -218,10 +218,10 @@ namespace Com.QuaviTia
                 
                 if (HomePageResponse.CalraliaSideBar != null)
                 {
-                    _navigationItems.Add(new NavigationTitleItem() { Title = HomePageResponse.CalraliaSideBar.SidebarTitle });
+                    items.Add(new NavigationTitleItem() { Title = HomePageResponse.CalraliaSideBar.SidebarTitle });
                     foreach (var item in HomePageResponse.CalraliaSideBar.SidebarLinks)
                     {
-                        _navigationItems.Add(new NavigationPageLinkItem()
+                        items.Add(new NavigationPageLinkItem()
                         {
                             Title = item.Title,
                             ImageUrl = item.ImageURL,
@@ -272,16 +272,17 @@ namespace Com.QuaviTia
         {
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
-                _navigationItems.Clear();
-                _navigationItems.Add(new NavigationHeaderItem()
+                var items = new List<NavigationItem>();
+                items.Add(new NavigationHeaderItem()
                 {
                     Title = "Home"
                 });
-                InitializePageCache();
-                InitializeWithResponse();
+                InitializePageCache(items);
+                InitializeWithResponse(items);
 
                 RunOnUiThread(() =>
                 {
+                    _navigationItems = items;
                     var adapter = new CustomAdapter(_navigationItems);
                     adapter.ItemClick += OnNavigationItemClicked;
                     adapter.ItemLongClick += OnNavigationItemLongClicked;
@@ -586,8 +587,8 @@ namespace Com.QuaviTia
         {
             // Don't show it until at least the delay is past...
             var now = DateTime.Now - HomeActivity.StartTime;
-            Logger.Info("NavigationActivity => Interstitial delay: " + now.Minutes + ":" + now.Seconds + " of " + HomePageResponse.InterstitialAdDelay + ":00 has passed.");
-            return now.TotalMinutes >= HomePageResponse.InterstitialAdDelay;
+            Logger.Info("NavigationActivity => Interstitial delay: " + now.Minutes + ":" + now.Seconds + " of " + HomePageResponse?.InterstitialAdDelay + ":00 has passed.");
+            return now.TotalMinutes >= HomePageResponse?.InterstitialAdDelay;
         }
 
         private void RequestNewInterstitialAd()

@@ -284,7 +284,7 @@ namespace Com.QuaviTia
 				var sharingIntent = new Intent(global::Android.Content.Intent.ActionSend);
 				sharingIntent.SetType("text/plain");
 				sharingIntent.PutExtra(global::Android.Content.Intent.ExtraText, _pageUrl);
-				sharingIntent.PutExtra(global::Android.Content.Intent.ExtraSubject, Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(Configuration.GetGame().ToLower()) + " " + _page.title);
+				sharingIntent.PutExtra(global::Android.Content.Intent.ExtraSubject, Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(Configuration.GetGame().ToLower()) + " " + _page?.title);
 				StartActivity(Intent.CreateChooser(sharingIntent, "Share page to..."));
 				return true;
 			}
