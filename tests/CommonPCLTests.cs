@@ -21,7 +21,7 @@ namespace Tests
     [Collection("CommonPCL")]
     public sealed class CommonPCLTests : IDisposable
     {
-        const string Home = "http://minecraft.calralia.com/app/home.json";
+        const string Home = "https://minecraft.calralia.com/app/home.json";
         readonly IWebProxy _proxy = HttpClient.DefaultProxy;
         readonly string _storage = FileSystem.Current.LocalStorage.Path;
         readonly WebApplication _server;
@@ -112,12 +112,12 @@ namespace Tests
         [Fact]
         public void DownloadsSearchAndImagesComeFromTheWiki()
         {
-            APIHelper.DownloadJS("http://minecraft.calralia.com/app/custom.js", "custom.js");
+            APIHelper.DownloadJS("https://minecraft.calralia.com/app/custom.js", "custom.js");
             Assert.Contains("function scrollAnchor", File.ReadAllText(Path.Combine(FileSystem.Current.LocalStorage.Path, "custom.js")));
             Assert.True(APIHelper.SearchPages("minecraft", "LAVA", out var titles));
             Assert.Equal(new[] { "Diamond" }, titles);
             Assert.True(APIHelper.GetImageUrl("minecraft", "File:Diamond.png", out var url));
-            Assert.Equal("http://minecraft.calralia.com/images/Diamond.png", url);
+            Assert.Equal("https://minecraft.calralia.com/images/Diamond.png", url);
             Assert.False(APIHelper.GetImageUrl("minecraft", "File:Emerald.png", out url));
         }
 

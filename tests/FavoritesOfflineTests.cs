@@ -73,6 +73,7 @@ namespace Tests
             var phone = new Phone(online: false);
             Assert.Contains("disconnectedTitle: Minecraft Wiki needs an internet connection to get started.", phone.Screen);
             Assert.DoesNotContain("recyclerView", phone.Screen);
+            Assert.Contains("APIHelper => Download - https://minecraft.calralia.com/app/custom.css", phone.Log.ToString());
 
             phone.Do("network on");
             phone.Do("tap disconnectedRetry");

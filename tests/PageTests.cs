@@ -67,7 +67,7 @@ namespace Tests
             Assert.Contains("toolbar: Pickaxe\n", phone.Do("link /Pickaxe"));
             phone.Do("back");
             phone.Do("link /File:Diamond.png");
-            Assert.Contains("== ImageViewerActivity\nmenu: \ntitle: Diamond\nimage: http://minecraft.calralia.com/images/Diamond.png (67 bytes)", phone.Screen);
+            Assert.Contains("== ImageViewerActivity\nmenu: \ntitle: Diamond\nimage: https://minecraft.calralia.com/images/Diamond.png (67 bytes)", phone.Screen);
             phone.Do("back");
             Assert.Contains("script: javascript:scrollAnchor('Uses');", phone.Do("link //%23Uses"));
             Assert.Contains("opened outside the app: android.intent.action.VIEW http://www.minecraft.net/", phone.Do("link http://www.minecraft.net/"));

@@ -1,10 +1,19 @@
 // Stands in for the Calralia servers (www/minecraft.calralia.com and the wiki's api.php), reached as the app's HTTP proxy.
+// HTTPS goes through the proxy's CONNECT tunnel to a TLS endpoint of its own, with the certificate calralia.crt (for
+// *.calralia.com) that the device trusts through SSL_CERT_FILE.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipelines;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Connections;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.AspNetCore.Hosting;
@@ -18,7 +27,7 @@ namespace Wiki
         public static void Main(string[] args)
         {
             var app = Start(int.Parse(args[0]), args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data"));
-            Console.WriteLine("Calralia servers replacement: proxy at http://127.0.0.1:" + args[0]);
+            Console.WriteLine("Calralia servers replacement: proxy at http://127.0.0.1:" + args[0] + " (HTTP and HTTPS)");
             app.WaitForShutdown();
         }
 
@@ -27,10 +36,19 @@ namespace Wiki
         {
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
-            builder.WebHost.UseUrls("http://127.0.0.1:" + port);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int tlsPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var certificate = X509Certificate2.CreateFromPemFile(Path.Combine(AppContext.BaseDirectory, "calralia.crt"), Path.Combine(AppContext.BaseDirectory, "calralia.key"));
+            builder.WebHost.ConfigureKestrel(k =>
+            {
+                k.Listen(IPAddress.Loopback, port, l => l.Use(next => c => Connect(c, next, tlsPort)));
+                k.Listen(IPAddress.Loopback, tlsPort, l => l.UseHttps(certificate));
+            });
             var app = builder.Build();
             var types = new FileExtensionContentTypeProvider();
-            app.MapGet("/api.php", (HttpRequest r) => Results.Json(Api(r.Query, r.Host.Value, dataDir)));
+            app.MapGet("/api.php", (HttpRequest r) => Results.Json(Api(r.Query, r.Scheme + "://" + r.Host.Value, dataDir)));
             app.MapGet("/{**path}", (HttpRequest r) =>
             {
                 var file = Path.Combine(dataDir, r.Path.Value.TrimStart('/'));
@@ -40,7 +58,27 @@ namespace Wiki
             return app;
         }
 
-        static object Api(IQueryCollection q, string host, string dataDir)
+        // CONNECT host:443 opens a tunnel to the TLS endpoint; any other request is served as it is
+        static async Task Connect(ConnectionContext c, ConnectionDelegate next, int tlsPort)
+        {
+            var head = await c.Transport.Input.ReadAsync();
+            if (!Encoding.ASCII.GetString(head.Buffer.FirstSpan).StartsWith("CONNECT "))
+            {
+                c.Transport.Input.AdvanceTo(head.Buffer.Start);
+                await next(c);
+                return;
+            }
+            c.Transport.Input.AdvanceTo(head.Buffer.End);
+            await c.Transport.Output.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+            using (var tls = new TcpClient())
+            {
+                await tls.ConnectAsync(IPAddress.Loopback, tlsPort);
+                var stream = tls.GetStream();
+                await Task.WhenAny(c.Transport.Input.CopyToAsync(stream), stream.CopyToAsync(c.Transport.Output));
+            }
+        }
+
+        static object Api(IQueryCollection q, string server, string dataDir)
         {
             var pages = Directory.GetFiles(Path.Combine(dataDir, "pages"), "*.html").Order().ToDictionary(f => Path.GetFileNameWithoutExtension(f).Replace('_', ' '), File.ReadAllText);
             if (q["action"] == "parse")
@@ -65,7 +103,7 @@ namespace Wiki
                 var images = Directory.GetFiles(Path.Combine(dataDir, "images")).Select(Path.GetFileName).Order().ToList();
                 var id = images.IndexOf(name) + 1;
                 var page = new Dictionary<string, object> { ["ns"] = 6, ["title"] = title };
-                page[id == 0 ? "missing" : "imageinfo"] = id == 0 ? "" : new[] { new { url = "http://" + host + "/images/" + name } };
+                page[id == 0 ? "missing" : "imageinfo"] = id == 0 ? "" : new[] { new { url = server + "/images/" + name } };
                 return new { query = new { pages = new Dictionary<string, object> { [id == 0 ? "-1" : id.ToString()] = page } } };
             }
             return Error("badvalue", "Unrecognized value for parameter \"action\".");

@@ -123,7 +123,7 @@ namespace CommonPCL
 
         static JObject Api(string game, string query)
         {
-            return JObject.Parse(Get("http://" + game + ".calralia.com/api.php?format=json&" + query));
+            return JObject.Parse(Get("https://" + game + ".calralia.com/api.php?format=json&" + query));
         }
 
         static string Get(string url)

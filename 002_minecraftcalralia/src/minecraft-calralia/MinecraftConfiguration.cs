@@ -4,7 +4,7 @@ namespace Com.Calralia.Minecraftwiki
 {
     public class MinecraftConfiguration : BaseConfiguration
     {
-        const string AppUrl = "http://minecraft.calralia.com/app/";
+        const string AppUrl = "https://minecraft.calralia.com/app/";
 
         public override string GetGame() => "minecraft";
         public override string GetHomeJsonUrl() => AppUrl + "home.json";
