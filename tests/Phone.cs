@@ -1,5 +1,5 @@
 // Test helper: the Minecraft app on the stand-in device, as its runner starts it. Each start loads the app in a load
-// context of its own (a new app process); its HTTP goes to the Calralia server replacement on this machine.
+// context of its own (a new app process); its HTTP and HTTPS go to the Calralia server replacement on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
