@@ -124,7 +124,7 @@ namespace Com.QuaviTia
                 {
                     _fragment = HomeFragment.NewInstance(NavigationActivity.HomePageResponse);
                     // We have to do this check because only sending home data if the activity isn't finishing doesn't prevent child fragments of future activities from loading.
-                    if ((int)Build.VERSION.SdkInt >= 18)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr2)
                     {
                         if (!IsFinishing && !IsDestroyed)
                         {

@@ -28,11 +28,13 @@ namespace Android.OS
         public bool ContainsKey(string key) { return Values.ContainsKey(key); }
     }
 
+    public enum BuildVersionCodes { JellyBeanMr2 = 18, M = 23 }
+
     public static class Build
     {
         public static class VERSION
         {
-            public static readonly int SdkInt = 23;
+            public static readonly BuildVersionCodes SdkInt = BuildVersionCodes.M;
         }
     }
 
