@@ -110,7 +110,6 @@ namespace Com.QuaviTia
             }
 
             var game = APIHelper.GetGameFromURL(link.LinkURL);
-            var page = APIHelper.GetPageFromURL(link.LinkURL);
 
             if (game != "www" && link.LinkURL.ToLower().IndexOf("calralia.com") >= 0)
             {
@@ -144,7 +143,6 @@ namespace Com.QuaviTia
             public override int GetSpanSize(int position)
             {
                 var popularCount = _homePageResponse.PopularLinks.Count;
-                var otherCount = _homePageResponse.OtherLinks.Count;
 
                 if (position == 0)
                 {
@@ -262,7 +260,6 @@ namespace Com.QuaviTia
             public override int GetItemViewType(int position)
             {
                 var popularCount = _homePageResponse.PopularLinks.Count;
-                var otherCount = _homePageResponse.OtherLinks.Count;
 
                 if (position == 0)
                 {

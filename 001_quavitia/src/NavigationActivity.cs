@@ -18,10 +18,7 @@ using CommonPCL;
 using CommonPCL.Models;
 using Square.Picasso;
 
-using AdListener = Android.Gms.Ads.AdListener;
-using Console = System.Console;
 using Page = CommonPCL.Models.Page;
-using Task = System.Threading.Tasks.Task;
 using Toolbar = Android.Support.V7.Widget.Toolbar;
 using Uri = Android.Net.Uri;
 using View = Android.Views.View;
@@ -346,12 +343,11 @@ namespace Com.QuaviTia
             {
                 var pageUrlItem = item as NavigationPageLinkItem;
                 string game = APIHelper.GetGameFromURL(pageUrlItem.PageUrl);
-                string pageName = APIHelper.GetPageFromURL(pageUrlItem.PageUrl);
                 if (game != "www" && pageUrlItem.PageUrl.ToLower().IndexOf("calralia.com") >= 0)
                 {
-                    var aboutIntent = new Intent(this, typeof(PageActivity));
-                    aboutIntent.PutExtra(PageActivity.KeyPageUrl, pageUrlItem.PageUrl);
-                    StartActivity(aboutIntent);
+                    var pageIntent = new Intent(this, typeof(PageActivity));
+                    pageIntent.PutExtra(PageActivity.KeyPageUrl, pageUrlItem.PageUrl);
+                    StartActivity(pageIntent);
                 }
                 else
                 {
@@ -363,14 +359,14 @@ namespace Com.QuaviTia
             else if (item is NavigationFavoritePageItem)
             {
                 string url = APIHelper.GetPageUrl(Library.Configuration.GetGame(), item.Title);
-                var aboutIntent = new Intent(this, typeof(PageActivity));
-                aboutIntent.PutExtra(PageActivity.KeyPageUrl, url);
-                StartActivity(aboutIntent);
+                var pageIntent = new Intent(this, typeof(PageActivity));
+                pageIntent.PutExtra(PageActivity.KeyPageUrl, url);
+                StartActivity(pageIntent);
             }
             else if (item is NavigationViewAllFavoritesItem)
             {
-                var aboutIntent = new Intent(this, typeof(FavoritesActivity));
-                StartActivity(aboutIntent);
+                var favoritesIntent = new Intent(this, typeof(FavoritesActivity));
+                StartActivity(favoritesIntent);
             }
         }
         
@@ -586,9 +582,9 @@ namespace Com.QuaviTia
         public static bool ShouldDisplayInterstitial()
         {
             // Don't show it until at least the delay is past...
-            var now = DateTime.Now - HomeActivity.StartTime;
-            Logger.Info("NavigationActivity => Interstitial delay: " + now.Minutes + ":" + now.Seconds + " of " + HomePageResponse?.InterstitialAdDelay + ":00 has passed.");
-            return now.TotalMinutes >= HomePageResponse?.InterstitialAdDelay;
+            var elapsed = DateTime.Now - HomeActivity.StartTime;
+            Logger.Info("NavigationActivity => Interstitial delay: " + elapsed.Minutes + ":" + elapsed.Seconds + " of " + HomePageResponse?.InterstitialAdDelay + ":00 has passed.");
+            return elapsed.TotalMinutes >= HomePageResponse?.InterstitialAdDelay;
         }
 
         private void RequestNewInterstitialAd()

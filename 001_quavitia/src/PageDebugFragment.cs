@@ -35,16 +35,16 @@ namespace Com.QuaviTia
 			}
 
 			public override global::Android.Support.V7.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup viewGroup, int viewType) {
-				View vh;
+				View view;
 				switch (viewType) {
 					case SubMenuItemViewType:
-						vh = global::Android.Views.LayoutInflater.From(viewGroup.Context)
+						view = global::Android.Views.LayoutInflater.From(viewGroup.Context)
 							.Inflate(Resource.Layout.TocSubMenuListItem, viewGroup, false);
-						return new SubMenuItemViewHolder(vh, OnClick);
+						return new SubMenuItemViewHolder(view, OnClick);
 					case MenuItemViewType:
-						vh = global::Android.Views.LayoutInflater.From(viewGroup.Context)
+						view = global::Android.Views.LayoutInflater.From(viewGroup.Context)
 							.Inflate(Resource.Layout.TocMenuListItem, viewGroup, false);
-						return new MenuItemViewHolder(vh, OnClick);
+						return new MenuItemViewHolder(view, OnClick);
 					default:
 						return null;
 				}
@@ -89,7 +89,7 @@ namespace Com.QuaviTia
 
 			public SubMenuItemViewHolder(View v, Action<int> listener) : base(v) {
 				Title = v.FindViewById<TextView>(Resource.Id.title);
-				Title.Click += (sender, e) => listener(base.AdapterPosition);
+				Title.Click += (sender, e) => listener(AdapterPosition);
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace Com.QuaviTia
 
 			public MenuItemViewHolder(View v, Action<int> listener) : base(v) {
 				Title = v.FindViewById<TextView>(Resource.Id.title);
-				Title.Click += (sender, e) => listener(base.AdapterPosition);
+				Title.Click += (sender, e) => listener(AdapterPosition);
 			}
 		}
 

@@ -11,8 +11,6 @@ using Com.QuaviTia;
 
 using CommonPCL;
 
-using Type = System.Type;
-
 namespace Com.Calralia.Minecraftwiki
 {
 	[Activity (MainLauncher = true)]
