@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 8 and 14: favourites, and the app without a network.
+    // Favourites, and the app without a network.
     public class FavoritesOfflineTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 10 to 13 and 15: search, the drawer, the debug modes and the interstitial ad.
+    // Search, the drawer, the debug modes and the interstitial ad.
     public class NavigationTests
     {
         [Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 2 to 7 and 9: from home to a page and what a page offers.
+    // From home to a page and what a page offers.
     public class PageTests
     {
         static Phone OpenDiamond()
